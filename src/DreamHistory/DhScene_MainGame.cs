@@ -147,9 +147,9 @@ namespace Zensator.DreamHistory
         {
             // Returns false both when the level is not cleared and when the stage is finished.
             if (!clear) return false;
-            // Once the result popup is open, later clear events are ignored so the level cannot
-            // advance twice.
-            if (DhWindow_MainGame.Instance.ResultPopup.Root.activeSelf)
+            // Once the stage is finished or the result popup is open, later clear events are
+            // ignored so the level cannot advance twice.
+            if (DhWindow_MainGame.Instance.ResultPopup.Root.activeSelf || DhNetDataCenter.GameLevel > Root.GameSetting.MaxLevelPerStage)
             {
                 return false;
             }

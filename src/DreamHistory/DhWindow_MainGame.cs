@@ -172,8 +172,13 @@ namespace Zensator.DreamHistory
             RefreshWindow();
         }
 
+        /// <summary>
+        /// Shows the stage being played, and the timer and score.
+        /// </summary>
         public void RefreshWindow()
         {
+            Information.Level.text = $"Stage {DhNetDataCenter.Stage}";
+            UpdateInformation();
         }
 
         //============================================================================
@@ -352,8 +357,8 @@ namespace Zensator.DreamHistory
         // ======================== 결과
         public void OnclickResult_Open()
         {
-            // This guard only applies once the popup is visible. During the 1 s delay a second
-            // call can queue another open and another save.
+            // This guard only applies once the popup is visible; during the 1 s delay,
+            // OpenNextLevel no longer calls this because the stage is finished.
             if (ResultPopup.Root.activeSelf)
                 return;
 

@@ -25,7 +25,7 @@ namespace Zensator.Network
                 for (int i = 0; i < segments.Length; i += 2)
                 {
                     if (i > 0)
-                        url += ",";
+                        url += "&";
                     url += $"{segments[i]}={segments[i + 1]}";
                 }
             }

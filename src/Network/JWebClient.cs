@@ -143,3 +143,51 @@ namespace Zensator.Network
         }
     }
 }
+
+namespace Zensator.Network
+{
+    /// <summary>
+    /// Web calls over one shared HttpClient; each gives the response body as text.
+    /// </summary>
+    public static class JWebClient
+    {
+        static readonly HttpClient _client = new HttpClient();
+
+        public static Task<string> GetStringAsync(string url)
+        {
+            return SendAsync(HttpMethod.Get, url, null);
+        }
+
+        public static Task<string> DeleteStringAsync(string url)
+        {
+            return SendAsync(HttpMethod.Delete, url, null);
+        }
+
+        public static Task<string> PostStringAsync(string url, HttpContent content)
+        {
+            return SendAsync(HttpMethod.Post, url, content);
+        }
+
+        public static Task<string> PutStringAsync(string url, HttpContent content)
+        {
+            return SendAsync(HttpMethod.Put, url, content);
+        }
+
+        public static Task<string> PatchStringAsync(string url, HttpContent content)
+        {
+            return SendAsync(HttpMethod.Patch, url, content);
+        }
+
+        public static HttpContent MakeJsonContent(object data)
+        {
+            return new StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
+        }
+
+        static async Task<string> SendAsync(HttpMethod method, string url, HttpContent content)
+        {
+            using (var request = new HttpRequestMessage(method, url) { Content = content })
+            using (var response = await _client.SendAsync(request))
+                return await response.Content.ReadAsStringAsync();
+        }
+    }
+}
