@@ -47,7 +47,17 @@ namespace DreamHistory.Tests
             JWebBase.BaseUrl = server ?? $"http://127.0.0.1:{FreePort()}/api";
             Application.absoluteURL = url;
             Application.isMobilePlatform = mobile;
-            return new Player(TextWriter.Null);
+            return new Player(Output = new StringWriter());
+        }
+
+        public static StringWriter Output { get; private set; }
+
+        /// <summary>What the player's show prints.</summary>
+        public static string Screen(this Player player)
+        {
+            Output.GetStringBuilder().Clear();
+            player.Show();
+            return Output.ToString();
         }
 
         public static void Run(this Player player, params string[] commands)
