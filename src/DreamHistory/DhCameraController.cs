@@ -5,7 +5,7 @@ namespace Zensator.DreamHistory
     /// <summary>
     /// Eases the camera's zoom and position, and pans and zooms it with a drag and the wheel.
     /// </summary>
-    public class DhCameraController : MonoBehaviour
+    public class DhCameraController : DhBaseObject
     {
         public DhCameraSetting Setting = new DhCameraSetting();
         public Camera UnityCamera;

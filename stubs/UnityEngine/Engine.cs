@@ -117,7 +117,7 @@ namespace UnityEngine
                     return array;
             }
             var type = value.GetType();
-            if (type.IsValueType || type == typeof(string) || !type.IsSerializable || value is IEnumerable) return value;
+            if (type.IsValueType || type == typeof(string) || (type.Attributes & TypeAttributes.Serializable) == 0 || value is IEnumerable) return value;
             var copy = Activator.CreateInstance(type, true);
             CopyFields(value, copy, type, map);
             return copy;
