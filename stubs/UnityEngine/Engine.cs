@@ -49,14 +49,20 @@ namespace UnityEngine
             foreach (var mb in go._components.OfType<MonoBehaviour>().ToList())
             {
                 if (go.activeInHierarchy != on || mb._destroyed) return;
-                if (on && !mb._awake) { mb._awake = true; Send(mb, "Awake"); }
-                if (!mb.enabled || go.activeInHierarchy != on || mb._enabled == on) continue;
-                mb._enabled = on;
-                Send(mb, on ? "OnEnable" : "OnDisable");
-                if (!on) mb.StopAllCoroutines();
+                Wake(mb, on);
             }
             foreach (var child in children)
                 if (child.gameObject.activeSelf) Activate(child.gameObject, on);
+        }
+
+        /// <summary>Awake the first time, then OnEnable or OnDisable when the behaviour's state changes.</summary>
+        internal static void Wake(MonoBehaviour mb, bool on)
+        {
+            if (on && !mb._awake) { mb._awake = true; Send(mb, "Awake"); }
+            if (!mb.enabled || mb.gameObject.activeInHierarchy != on || mb._enabled == on) return;
+            mb._enabled = on;
+            Send(mb, on ? "OnEnable" : "OnDisable");
+            if (!on) mb.StopAllCoroutines();
         }
 
         internal static void Step(MonoBehaviour mb, IEnumerator routine)
@@ -140,9 +146,9 @@ namespace UnityEngine
                 }
                 var behaviours = Live<MonoBehaviour>();
                 foreach (var mb in behaviours.Where(m => !m._started))
-                    if (mb._awake && mb.isActiveAndEnabled && !mb._destroyed) { mb._started = true; Send(mb, "Start"); }
+                    if (mb._awake && mb.isActiveAndEnabled) { mb._started = true; Send(mb, "Start"); }
                 foreach (var mb in behaviours)
-                    if (mb._started && mb.isActiveAndEnabled && !mb._destroyed) Send(mb, "Update");
+                    if (mb._started && mb.isActiveAndEnabled) Send(mb, "Update");
                 foreach (var mb in behaviours)
                     foreach (var r in mb._routines.ToList())
                         if (Time.time >= r.wake && mb.isActiveAndEnabled && mb._routines.Remove(r)) Step(mb, r.routine);

@@ -74,15 +74,7 @@ namespace UnityEngine
         {
             var c = Attach((Component)Activator.CreateInstance(type, true));
             if (c is MonoBehaviour mb && activeInHierarchy && InScene)
-            {
-                mb._awake = true;
-                Engine.Send(mb, "Awake");
-                if (activeInHierarchy && mb.enabled && !mb._enabled)
-                {
-                    mb._enabled = true;
-                    Engine.Send(mb, "OnEnable");
-                }
-            }
+                Engine.Wake(mb, true);
             return c;
         }
 
