@@ -72,9 +72,10 @@ namespace Zensator.DreamHistory
             {
                 Destroy(_gameLevelRoot.gameObject);
             }
-            // Null-conditional because the window may already be gone when Unity tears the scene
-            // down.
-            Setting?.Window_MainGame?.gameObject?.SetActive(false);
+            // Unity's null check, because the window may already be destroyed when Unity tears the
+            // scene down.
+            if (Setting?.Window_MainGame != null)
+                Setting.Window_MainGame.gameObject.SetActive(false);
             base.OnDisable();
         }
 
@@ -88,6 +89,9 @@ namespace Zensator.DreamHistory
 
             if (_gameLevelRoot != null)
             {
+                // Destroy waits for the end of the frame; inactive, the old level stops its Update
+                // (and its clear check) at once.
+                _gameLevelRoot.gameObject.SetActive(false);
                 Destroy(_gameLevelRoot.gameObject);
             }
 

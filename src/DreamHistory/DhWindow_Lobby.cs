@@ -268,13 +268,13 @@ namespace Zensator.DreamHistory
             DhNetDataCenter.GameLevel = 1;
 
             // The scene change runs inside the fade callback, after the first half of the 1 second
-            // fade; the level is paused 1 second later, which assumes the main game scene and its
-            // Instance exist by then.
+            // fade; the level is paused 1 second later, through the main game Instance of that
+            // moment.
             JSingleton<JWindowManager>.Instance.FadeOutIn(1f, () =>
             {
                 JSceneManager.Instance.ChangeScene("DhScene_MainGame").WrapErrors();
                 Close();
-                JScheduler.Instance.Schedule(1f, DhScene_MainGame.Instance.PauseLevel);
+                JScheduler.Instance.Schedule(1f, () => DhScene_MainGame.Instance.PauseLevel());
             });
 
 

@@ -68,10 +68,11 @@ namespace Zensator.DreamHistory
 
             foreach (var item in Setting.Content.transform)
             {
-                // Destroy takes effect at the end of the frame, so the children still count until
-                // then.
+                // Destroy takes effect at the end of the frame, so the children are detached below
+                // to stop counting at once.
                 Destroy(((Transform)item).gameObject);
             }
+            Setting.Content.transform.DetachChildren();
         }
         
         public void ResetBook()

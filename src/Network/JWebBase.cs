@@ -22,7 +22,7 @@ namespace Zensator.Network
             if (segments.Length > 0)
             {
                 url += "?";
-                for (int i = 0; i < segments.Length; i += 2)
+                for (int i = 0; i + 1 < segments.Length; i += 2)
                 {
                     if (i > 0)
                         url += "&";
@@ -33,11 +33,11 @@ namespace Zensator.Network
         }
 
         /// <summary>
-        /// Expects a JSON array whose first element is the result string.
+        /// Expects a JSON array whose first element is the result string; empty text gives null.
         /// </summary>
         public static string ParseWebResponse(string request)
         {
-            return JsonConvert.DeserializeObject<object[]>(request)[0] as string;   
+            return JsonConvert.DeserializeObject<object[]>(request)?[0] as string;
         }
 
         public static (string result, T data) ParseWebResponse<T>(string response)

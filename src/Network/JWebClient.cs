@@ -60,14 +60,17 @@ namespace Zensator.Network
                     break;
                 case eWebRequestMethod.Post:
                     // For Post, the first parameter becomes the body. All parameters are also
-                    // appended to the URL as query pairs.
+                    // appended to the URL as query pairs; a last one without a value is left out.
                     req = UnityWebRequest.Post(url, parameters.Length > 0 ? parameters[0] : "");
                     break;
                 default:
                     return "";
             }
-            var handler = await JUnityWebRequest.SendWebRequest(req);
-            return handler != null ? handler.text : "";
+            using (req)
+            {
+                var handler = await JUnityWebRequest.SendWebRequest(req);
+                return handler != null ? handler.text : "";
+            }
         }
 
         public static async Task<string> SendWebMessage(eWebRequestMethod method_type, string method_name, params string[] parameters)
@@ -128,8 +131,11 @@ namespace Zensator.Network
                 default:
                     return "";
             }
-            var handler = await JUnityWebRequest.SendWebRequest(req);
-            return handler != null ? handler.text : "";
+            using (req)
+            {
+                var handler = await JUnityWebRequest.SendWebRequest(req);
+                return handler != null ? handler.text : "";
+            }
         }
 
         public static async Task<string> SendWebMessage(eWebRequestMethod method_type, string method_name, object data1, object data2 = null)

@@ -43,10 +43,19 @@ namespace Zensator.Network
 					{
 						HttpStatusCode res;
 
-						if (ctx.Request.HttpMethod == "POST")
-							res = await ReadDataPost(ctx);
-						else
-							res = ReadDataGet(ctx);
+						try
+						{
+							if (ctx.Request.HttpMethod == "POST")
+								res = await ReadDataPost(ctx);
+							else
+								res = ReadDataGet(ctx);
+						}
+						catch (Exception ex)
+						{
+							// A failed handler still answers, so the client is not left waiting.
+							JLogger.Write_ERROR(ex.ToString());
+							res = HttpStatusCode.InternalServerError;
+						}
 
 						// The response body is just the status name as UTF-8 text, for example
 						// "OK". The numeric code goes in StatusCode.

@@ -165,6 +165,11 @@ namespace UnityEngine
             if (worldPositionStays) position = world;
         }
 
+        public void DetachChildren()
+        {
+            foreach (var child in _children.ToList()) child.SetParent(null);
+        }
+
         public Transform Find(string path)
         {
             var t = this;

@@ -112,7 +112,7 @@ namespace DreamHistory.Tests
             var server = StartServer(out var url);
             var player = Start(url);
             player.LogIn("kim01", "1234");
-            Until(() => server.LoggedIn.Count == 1);
+            Until(() => NetworkManager.isLogin);
 
             player.Run("call DhWindow_Lobby.OnClick_Exit");
 

@@ -187,6 +187,13 @@ namespace DreamHistory.Tests
 
             player.Run("call DhWindow_MainGame.OnClickBook_Close");
             Assert.Equal(("", false, eGameState.Playing), (book.Title.text, book.Content.transform.GetChild(0).Find("OutLine").gameObject.activeSelf, DhNetDataCenter.GameState));
+
+            // Cleared and reloaded in one frame, and a find in that frame: the entry lands in a new slot.
+            Dh_UI_BookHandler.Instance.ClearListItem();
+            DhScene_MainGame.Instance.RestartLevel();
+            Dh_UI_BookHandler.Instance.AddListItem(DhStageGameLevel.Instance.Setting.Items[0]);
+            Frames(0.05f);
+            Assert.Equal(("갓", 5), (book.Content.transform.GetChild(0).GetComponent<DhBook_ListItem>().Setting.Name.text, book.Content.transform.childCount));
         }
 
         [Fact]
@@ -221,7 +228,7 @@ namespace DreamHistory.Tests
 
             player.Run("call DhWindow_MainGame.OnClickResult_Retry");
             Frames(2.5f);
-            Assert.False(Window.ResultPopup.Root.activeSelf);
+            Assert.Equal((false, 1), (Window.ResultPopup.Root.activeSelf, DhNetDataCenter.GameLevel));
             Assert.Equal(new[] { "Togi 0/2", "Kal 0/1" }, Slots());
             player.Run("call DhWindow_MainGame.OnClickDescript_Close");
 

@@ -85,6 +85,7 @@ namespace DreamHistory.Tests
             Assert.Equal(("GET", "?a=1"), ((await JUnityWebRequest.SendWebMessage<Echo>(eWebRequestMethod.Get, "Items", "a", "1")).data is var g ? (g.Method, g.Query) : default));
             var post = (await JUnityWebRequest.SendWebMessage<Echo>(eWebRequestMethod.Post, "Items", "a", "1")).data;
             Assert.Equal(("POST", "?a=1", "a"), (post.Method, post.Query, post.Body));
+            Assert.Equal("name=kim", (await JUnityWebRequest.SendWebMessage<Echo>(eWebRequestMethod.Post, "Items", "name=kim")).data.Body);
             Assert.Equal("OK", await JUnityWebRequest.SendWebMessage(eWebRequestMethod.Get, "Items"));
 
             var form = await Send(eWebRequestMethod.Post, new Dictionary<string, string> { ["name"] = "kim" });
@@ -97,6 +98,7 @@ namespace DreamHistory.Tests
             Assert.Equal(("PUT", "text"), (await Send(eWebRequestMethod.Put, "text")) is var t ? (t.Method, t.Body) : default);
             Assert.Equal("bytes", (await Send(eWebRequestMethod.Put, Encoding.UTF8.GetBytes("bytes"))).Body);
             Assert.Equal("", await JUnityWebRequest.SendWebMessageText(eWebRequestMethod.Delete, "Items", "a", "1"));
+            Assert.Null(await JUnityWebRequest.SendWebMessage(eWebRequestMethod.Delete, "Items", "a", "1"));
 
             JWebBase.BaseUrl = $"http://127.0.0.1:{FreePort()}/api";
             Assert.Equal("", await JUnityWebRequest.SendWebMessageText(eWebRequestMethod.Get, "Items", "a", "1"));
