@@ -162,7 +162,6 @@ namespace Zensator
                 }
                 JReflection.FindAllFields(di).ForEach(f =>
                 {
-                    var tp = f.FieldType;
                     // Fields without a Column attribute are never read from the sheet.
                     var ca = f.GetCustomAttributes(true).OfType<ColumnAttribute>().FirstOrDefault();
                     if (ca == null)
@@ -175,7 +174,7 @@ namespace Zensator
                         // A null conversion result leaves the field at its default. A conversion
                         // exception is logged and the next field is still filled, so a bad cell
                         // does not drop the row.
-                        var str = di.AutoConvert(tp, row[ca.Column].Text);
+                        var str = di.AutoConvert(f.FieldType, row[ca.Column].Text);
                         if (str != null)
                         {
                             f.SetValue(di, str);

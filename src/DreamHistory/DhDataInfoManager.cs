@@ -136,7 +136,6 @@ namespace Zensator.DreamHistory
         public static void LoadAll(TextAsset jsonText)
         {
             var useoldbi = 1;
-            var path = System.IO.Path.Combine(Application.dataPath, "Resources/99. DataInfo/DataTable.txt");
 
             if (_instance == null)
                 _instance = new DhDataInfoManager();
@@ -156,7 +155,7 @@ namespace Zensator.DreamHistory
         {
             System.Action<DhDataInfo_Item> addItemInfo = di =>
             {
-                if (!_itemData.TryGetValue(di.Key, out var items))
+                if (!_itemData.TryGetValue(di.Key, out _))
                 {
                     _itemData.Add(di.Key, di);
                 }
@@ -170,7 +169,7 @@ namespace Zensator.DreamHistory
 
             System.Action<DhDataInfo_Help> addHelpInfo = di =>
             {
-                if (!_helpData.TryGetValue(di.Key, out var helps))
+                if (!_helpData.TryGetValue(di.Key, out _))
                 {
                     _helpData.Add(di.Key, di);
                 }
@@ -182,7 +181,7 @@ namespace Zensator.DreamHistory
 
             System.Action<DhDataInfo_Story> addStroyInfo = di =>
             {
-                if (!_storyData.TryGetValue(di.Key, out var storys))
+                if (!_storyData.TryGetValue(di.Key, out _))
                 {
                     _storyData.Add(di.Key, di);
                 }
@@ -194,7 +193,7 @@ namespace Zensator.DreamHistory
 
             System.Action<DhDataInfo_Wrong> addWrongInfo = di =>
             {
-                if (!_wrongData.TryGetValue(di.Key, out var wrongs))
+                if (!_wrongData.TryGetValue(di.Key, out _))
                 {
                     _wrongData.Add(di.Key, di);
                 }

@@ -263,7 +263,7 @@ namespace Zensator.DreamHistory
                 // The new score is built from the text on screen plus this object's points, so the
                 // label and DhNetDataCenter.Score must stay in step.
                 DhNetDataCenter.Score = _scorePoint.GetComponent<Text>().text.ToInt() + selectedObject.Setting.Score;
-                _scorePoint.GetComponent<Text>().text = DhNetDataCenter.Score.ToString(); ;
+                _scorePoint.GetComponent<Text>().text = DhNetDataCenter.Score.ToString();
             }
             else
             {
@@ -366,16 +366,14 @@ namespace Zensator.DreamHistory
         public void SetHUD(eHeadUpDisplayType hudType, DhStageObject target, float time = 1f)
         {
             if (target.Setting.ItemType == eItemType.Structure) return;
-            int _targetHUDIndex = ((int)hudType);
 
-            GameObject _targetHUDObj = _headUpDisplays[_targetHUDIndex];
+            GameObject _targetHUDObj = _headUpDisplays[(int)hudType];
             JHeadUpDisplay _targetHUD = _targetHUDObj.GetComponent<JHeadUpDisplay>();
             if (target != null)
             {
-                Transform _targetTM = target.transform.GetChild(0);
-                _targetHUD.TargetTM = _targetTM;
+                _targetHUD.TargetTM = target.transform.GetChild(0);
             }
-            _targetHUDObj.gameObject.SetActive((target != null));
+            _targetHUDObj.SetActive(target != null);
             _targetHUD.Timer = time;
         }
         #endregion

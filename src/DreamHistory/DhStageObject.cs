@@ -161,8 +161,7 @@ namespace Zensator.DreamHistory
                 return false;
             }
 
-            int _textrueTurnIndex = InteractiveSetting.TextureIndex;
-            GetComponentInChildren<SpriteRenderer>().sprite = InteractiveSetting.TextureInfo[_textrueTurnIndex];
+            GetComponentInChildren<SpriteRenderer>().sprite = InteractiveSetting.TextureInfo[InteractiveSetting.TextureIndex];
             InteractiveSetting.TextureIndex++;
 
             return true;

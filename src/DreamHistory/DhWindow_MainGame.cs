@@ -220,18 +220,14 @@ namespace Zensator.DreamHistory
                 // There must be at least as many ListItemPrefabs as there are items in the level,
                 // or the slot lookup below goes out of range.
                 DhStageGameLevel.NItemSetting item_set = gameLevel.Setting.Items[i] = new DhStageGameLevel.NItemSetting();
-                DhNetData_Item newData = netData;
-                DhStageGameLevel.NItemSetting newItem = item_set;
-                eItemType type = (eItemType)NetDataItem_List[i].ItemType;
-                newItem.ItemType = (eItemType)NetDataItem_List[i].ItemType;
-                newData.ItemType = type;
+                netData.ItemType = item_set.ItemType = (eItemType)NetDataItem_List[i].ItemType;
 
                 // The same values go into both the level's item setting and the data used to set
                 // up the slot.
-                newData.ItemKey = item_set.Key = NetDataItem_List[i].Key;
-                newData.MaxCount = item_set.MaxCount = NetDataItem_List[i].MaxCount;
-                newData.ItemName = item_set.Name = NetDataItem_List[i].NameKR;
-                newData.ItemImgPath = item_set.ImgPath = NetDataItem_List[i].ImgPath;
+                netData.ItemKey = item_set.Key = NetDataItem_List[i].Key;
+                netData.MaxCount = item_set.MaxCount = NetDataItem_List[i].MaxCount;
+                netData.ItemName = item_set.Name = NetDataItem_List[i].NameKR;
+                netData.ItemImgPath = item_set.ImgPath = NetDataItem_List[i].ImgPath;
                 item_set.RealImgPath = NetDataItem_List[i].RealImgPath;
                 item_set.Descript = NetDataItem_List[i].Desc;
 
@@ -264,8 +260,7 @@ namespace Zensator.DreamHistory
             // Only minutes and seconds are shown, so the hours wrap. For example, 3725 s displays
             // as "02:05".
             TimeSpan ts = TimeSpan.FromSeconds(DhNetDataCenter.GameTimer);
-            string gameTimerView = $"{ts.Minutes:00}:{ts.Seconds:00}";
-            Information.Timer.text = gameTimerView;
+            Information.Timer.text = $"{ts.Minutes:00}:{ts.Seconds:00}";
         }
 
         // ======================== 상단 UI
@@ -495,7 +490,7 @@ namespace Zensator.DreamHistory
             var GuidPanelCanvas = StageGuid.GuidPanel.GetComponent<CanvasGroup>();
             var text = StageGuid.GuidPanel.transform.GetComponentInChildren<Text>();
 
-            text.text = $"{DhNetDataCenter.GameLevel}" + " Level";
+            text.text = $"{DhNetDataCenter.GameLevel} Level";
 
             
             Sequence sequence = DOTween.Sequence();

@@ -45,9 +45,9 @@ namespace Zensator.DreamHistory
         /// </summary>
         public void AddListItem(DhStageGameLevel.NItemSetting item)
         {
-            foreach (var items in Setting.Content.transform)
+            foreach (Transform child in Setting.Content.transform)
             {
-                if (((Transform)items).GetComponent<DhBook_ListItem>().Setting.Name.text.CompareTo(item.Name) == 0)
+                if (child.GetComponent<DhBook_ListItem>().Setting.Name.text.CompareTo(item.Name) == 0)
                 {
                     return;//중복 방지
                 }
@@ -66,11 +66,11 @@ namespace Zensator.DreamHistory
 
             }
 
-            foreach (var item in Setting.Content.transform)
+            foreach (Transform item in Setting.Content.transform)
             {
                 // Destroy takes effect at the end of the frame, so the children are detached below
                 // to stop counting at once.
-                Destroy(((Transform)item).gameObject);
+                Destroy(item.gameObject);
             }
             Setting.Content.transform.DetachChildren();
         }
@@ -103,8 +103,7 @@ namespace Zensator.DreamHistory
             if(_clickedBtn == null) _clickedBtn = btnView;
             Setting.Title.text = btnView.Setting.Name.text;
             // Spaces become non-breaking spaces so the UI Text does not wrap lines at them.
-            string DescriptString = btnView.Setting.Desc.text.Replace(' ', '\u00A0');
-            Setting.Descript.text = DescriptString;
+            Setting.Descript.text = btnView.Setting.Desc.text.Replace(' ', '\u00A0');
             Setting.DescIconImage.sprite = btnView.Setting.Icon.sprite;
             // Color takes values from 0 to 1, so 255 clamps to full white and full opacity.
             Setting.DescIconImage.color = new Color(255, 255, 255, 255);
@@ -125,7 +124,7 @@ namespace Zensator.DreamHistory
             // With no real image, a notice appears instead of switching images.
             if (!Setting.DescRealImage.sprite)
             {
-                Setting.NoticePopup.gameObject.SetActive(true); return;
+                Setting.NoticePopup.SetActive(true); return;
             }
             Setting.DescIconImage.gameObject.SetActive(!Setting.DescIconImage.gameObject.activeSelf);
             Setting.DescRealImage.gameObject.SetActive(!Setting.DescRealImage.gameObject.activeSelf);
@@ -133,7 +132,7 @@ namespace Zensator.DreamHistory
         //닫기버튼들
         public void OnClick_Close_Notice()
         {
-            Setting.NoticePopup.gameObject.SetActive(false);
+            Setting.NoticePopup.SetActive(false);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Zensator.DreamHistory
         {
             System.Action<DhoDataInfo_Item> addItemInfo = di =>
             {
-                if (!_itemData.TryGetValue(di.Key, out var items))
+                if (!_itemData.TryGetValue(di.Key, out _))
                 {
                     _itemData.Add(di.Key, di);
                 }

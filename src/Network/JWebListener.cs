@@ -34,7 +34,7 @@ namespace Zensator.Network
 			// The accept loop runs for the life of the process with no exit condition. Each
 			// accepted context gets its own task, so one slow handler does not block the next
 			// GetContext.
-			var loop_task = Task.Run(() =>
+			Task.Run(() =>
 			{
 				while (true)
 				{
