@@ -44,8 +44,8 @@ namespace Zensator
                 }
                 if (typeof(IList).IsAssignableFrom(fi.FieldType))
                 {
-                    var _list = fi.GetValue(this) as IList;
-                    _list.Clear();
+                    var list = fi.GetValue(this) as IList;
+                    list.Clear();
                 }
             }
         }
@@ -58,34 +58,34 @@ namespace Zensator
         // Binaryファイルから読みだし
         public void ReadAllBinaryDataInfos(string filename)
         {
-            var lj = JUtil.DeserializeBinary<JDataInfoManager>(filename);
+            var loaded = JUtil.DeserializeBinary<JDataInfoManager>(filename);
             // The first load adopts the loaded object as the instance. Later loads copy into the
             // existing instance, so references already held to Instance keep seeing the current
             // data.
             if (_instance == null)
             {
-                _instance = lj;
+                _instance = loaded;
             }
             else
             {
-                _instance.CloneDataInfos(lj);
+                _instance.CloneDataInfos(loaded);
             }
-            lj.OnLoad();
+            loaded.OnLoad();
             JLogger.Write_NOTICE("[DataInfoManager] ReadAllBinaryDataInfos:" + filename);
         }
         // Binaryから読み込み
         public void ReadAllBinaryDataInfos(Byte[] data)
         {
-            var lj = JUtil.DeserializeBinary<JDataInfoManager>(data);
+            var loaded = JUtil.DeserializeBinary<JDataInfoManager>(data);
             if (_instance == null)
             {
-                _instance = lj;
+                _instance = loaded;
             }
             else
             {
-                _instance.CloneDataInfos(lj);
+                _instance.CloneDataInfos(loaded);
             }
-            lj.OnLoad();
+            loaded.OnLoad();
             JLogger.Write_NOTICE("[DataInfoManager] ReadAllBinaryDataInfos:");
         }
 
@@ -98,16 +98,16 @@ namespace Zensator
         // jsonテキストから読みだし
         public void ReadAllJsonText(string json)
         {
-            JDataInfoManager lj = JUtil.FromJson<JDataInfoManager>(json);
+            JDataInfoManager loaded = JUtil.FromJson<JDataInfoManager>(json);
             if (_instance == null)
             {
-                _instance = lj;
+                _instance = loaded;
             }
             else
             {
-                _instance.CloneDataInfos(lj);
+                _instance.CloneDataInfos(loaded);
             }
-            lj.OnLoad();
+            loaded.OnLoad();
             JLogger.Write_NOTICE("[DataInfoManager] ReadAllJsonDataInfos:");
         }
 
@@ -153,10 +153,10 @@ namespace Zensator
             {
                 var di = new T();
                 // The Table attribute is looked up on the runtime type of each new record.
-                var ignores = di.GetType().GetCustomAttributes(true).OfType<TableAttribute>().FirstOrDefault();
+                var table = di.GetType().GetCustomAttributes(true).OfType<TableAttribute>().FirstOrDefault();
                 // rowIndex counts every sheet row from 0, skipped ones included, so Table Ignore
                 // lists raw row positions rather than positions among the loaded records.
-                if (ignores != null && ignores.Ignore.Contains(rowIndex++))
+                if (table != null && table.Ignore.Contains(rowIndex++))
                 {
                     continue;
                 }
@@ -174,10 +174,10 @@ namespace Zensator
                         // A null conversion result leaves the field at its default. A conversion
                         // exception is logged and the next field is still filled, so a bad cell
                         // does not drop the row.
-                        var str = di.AutoConvert(f.FieldType, row[ca.Column].Text);
-                        if (str != null)
+                        var value = di.AutoConvert(f.FieldType, row[ca.Column].Text);
+                        if (value != null)
                         {
-                            f.SetValue(di, str);
+                            f.SetValue(di, value);
                         }
                     }
                     catch (Exception ex)

@@ -78,15 +78,15 @@ namespace Zensator.DreamHistory
         /// </summary>
         public static List<DhDataInfo_Story> FindStroyData(int stage, int level)
         {
-            var StageData = new List<DhDataInfo_Story>();
+            var StoryData = new List<DhDataInfo_Story>();
             foreach (var di in StoryDatas)
             {
                 if (di.Value.Stage == stage && di.Value.Level == level)
-                    StageData.Add(di.Value);
+                    StoryData.Add(di.Value);
             }
-            if (StageData.Count == 0)
+            if (StoryData.Count == 0)
                 Debug.Log($"DhDataInfoManager::StroyDatainf - [stage: {stage}] is not Valid !!");
-            return StageData;
+            return StoryData;
         }
 
         /// <summary>

@@ -97,17 +97,17 @@ namespace Zensator.DreamHistory
 
             // The stage number is zero-padded to two digits. For example, stage 3 loads "02.
             // Levels/GameLevel03".
-            var Prefab = Resources.Load<GameObject>($"02. Levels/GameLevel{stage:00}");
-            _gameLevelRoot = Instantiate(Prefab, Vector3.zero, Quaternion.identity, this.transform).GetComponent<DhStageGameLevel>();
+            var prefab = Resources.Load<GameObject>($"02. Levels/GameLevel{stage:00}");
+            _gameLevelRoot = Instantiate(prefab, Vector3.zero, Quaternion.identity, this.transform).GetComponent<DhStageGameLevel>();
             
             // The timer is seeded from the prefab's GameTime, so it must run after Instantiate.
             DhNetDataCenter.InitGameLevel(_gameLevelRoot.Setting.GameTime);
 
             Setting.Window_MainGame.RefreshWindow();
 
-            var Camera_ = UnityCamera.transform.GetComponent<DhCameraController>();
-            Camera_.SetLerpZoomInOut();
-            Camera_.SetLerpPostion();
+            var cameraController = UnityCamera.transform.GetComponent<DhCameraController>();
+            cameraController.SetLerpZoomInOut();
+            cameraController.SetLerpPostion();
             // The guide intro pauses the level when it starts, so play only resumes after a
             // PlayLevel call.
             DhWindow_MainGame.Instance.StageGuide();

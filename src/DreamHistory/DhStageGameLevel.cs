@@ -81,14 +81,14 @@ namespace Zensator.DreamHistory
         /// The zoom range grows with the level. With MaxZoomLimit 30 and 3 levels, level 2 gets 20;
         /// level 1 gets 10 raised by half to 15.
         /// </summary>
-        public void StageLevelCameraSet(int stageNum)
+        public void StageLevelCameraSet(int level)
         {
             int maxLevel = DhRoot.Instance.GameSetting.MaxLevelPerStage;
-            CameraSetting.ZoomInterval = (CameraSetting.MaxZoomLimit / maxLevel) * stageNum;
+            CameraSetting.ZoomInterval = (CameraSetting.MaxZoomLimit / maxLevel) * level;
 
             var zoomUI = DhWindow_MainGame.Instance.ZoomSlider.Slider;
             // Only level 1 forces orthographic size 10 and starts the lerped zoom.
-            if (stageNum == 1)
+            if (level == 1)
             {
                 UnityCamera.orthographicSize = 10;
                 CameraSetting.ZoomInterval = CameraSetting.ZoomInterval + (CameraSetting.ZoomInterval * 0.5f);

@@ -75,8 +75,8 @@ namespace Zensator.DreamHistory
 
             // Picks a parameter index in [0, parameterCount) and plays the state with that
             // parameter's name, so parameter names must match state names.
-            int maxIndex = Random.Range(0, _animator.parameterCount);
-            string ranAniName = _animator.GetParameter(maxIndex).name;
+            int ranIndex = Random.Range(0, _animator.parameterCount);
+            string ranAniName = _animator.GetParameter(ranIndex).name;
             // Start offset is one of 0.0, 0.1 ... 0.9 of the clip, so identical objects do not
             // animate in step.
             float ranTime = Random.Range(0, 10) * 0.1f;

@@ -211,25 +211,25 @@ namespace Zensator.DreamHistory
         {
 
             // Items for the current Stage and GameLevel, so both must be set before this call.
-            var NetDataItem_List = DhDataInfoManager.FindItemsInStage(DhNetDataCenter.Stage, DhNetDataCenter.GameLevel);
-            gameLevel.Setting.Items = new DhStageGameLevel.NItemSetting[NetDataItem_List.Count];
+            var itemInfos = DhDataInfoManager.FindItemsInStage(DhNetDataCenter.Stage, DhNetDataCenter.GameLevel);
+            gameLevel.Setting.Items = new DhStageGameLevel.NItemSetting[itemInfos.Count];
 
-            for (int i = 0; i < NetDataItem_List.Count; i++)
+            for (int i = 0; i < itemInfos.Count; i++)
             {   
                 DhNetData_Item netData = new DhNetData_Item();
                 // There must be at least as many ListItemPrefabs as there are items in the level,
                 // or the slot lookup below goes out of range.
                 DhStageGameLevel.NItemSetting item_set = gameLevel.Setting.Items[i] = new DhStageGameLevel.NItemSetting();
-                netData.ItemType = item_set.ItemType = (eItemType)NetDataItem_List[i].ItemType;
+                netData.ItemType = item_set.ItemType = (eItemType)itemInfos[i].ItemType;
 
                 // The same values go into both the level's item setting and the data used to set
                 // up the slot.
-                netData.ItemKey = item_set.Key = NetDataItem_List[i].Key;
-                netData.MaxCount = item_set.MaxCount = NetDataItem_List[i].MaxCount;
-                netData.ItemName = item_set.Name = NetDataItem_List[i].NameKR;
-                netData.ItemImgPath = item_set.ImgPath = NetDataItem_List[i].ImgPath;
-                item_set.RealImgPath = NetDataItem_List[i].RealImgPath;
-                item_set.Descript = NetDataItem_List[i].Desc;
+                netData.ItemKey = item_set.Key = itemInfos[i].Key;
+                netData.MaxCount = item_set.MaxCount = itemInfos[i].MaxCount;
+                netData.ItemName = item_set.Name = itemInfos[i].NameKR;
+                netData.ItemImgPath = item_set.ImgPath = itemInfos[i].ImgPath;
+                item_set.RealImgPath = itemInfos[i].RealImgPath;
+                item_set.Descript = itemInfos[i].Desc;
 
                 item_set.Slot = ItemWindow.ListItemPrefabs[i];
                 item_set.Slot.GetComponent<DhListItem_Item>().Initialize(netData);
