@@ -190,7 +190,7 @@ namespace Zensator.DreamHistory
             return false;
         }
 
-        public virtual void AllObjectPlay(bool pause)
+        public virtual void AllObjectPlay(bool play)
         {
             DhStageObject[] childs = transform.GetComponentsInChildren<DhStageObject>();
 
@@ -198,8 +198,8 @@ namespace Zensator.DreamHistory
             {
                 if (childs[i].GetComponent<Animator>())
                 {
-                    // Despite the name, true sets speed 1 (play) and false sets 0 (freeze).
-                    childs[i].GetComponent<Animator>().speed = System.Convert.ToInt32(pause);
+                    // True sets speed 1 (play) and false sets 0 (freeze).
+                    childs[i].GetComponent<Animator>().speed = System.Convert.ToInt32(play);
                 }
             }
         }

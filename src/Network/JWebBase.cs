@@ -35,9 +35,9 @@ namespace Zensator.Network
         /// <summary>
         /// Expects a JSON array whose first element is the result string; empty text gives null.
         /// </summary>
-        public static string ParseWebResponse(string request)
+        public static string ParseWebResponse(string response)
         {
-            return JsonConvert.DeserializeObject<object[]>(request)?[0] as string;
+            return JsonConvert.DeserializeObject<object[]>(response)?[0] as string;
         }
 
         public static (string result, T data) ParseWebResponse<T>(string response)
